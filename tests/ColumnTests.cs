@@ -168,9 +168,21 @@ namespace Lanreria.ExtendedDataGrid.Tests
 		}
 
 		[Fact]
-		public void ExpressionThatDoesNotCompileThrows()
+		public void ObjectColumnShowsVBNetResult()
 		{
-			ApplicationException error = Assert.Throws<ApplicationException>(() => ExpressionEngine.Evaluate("item.Nope", 1m, CodeLanguage.CSharp));
+			ExtendedDataGridObjectColumn amount = Column<ExtendedDataGridObjectColumn>("Amount");
+			amount.ExpressionLanguage = CodeLanguage.VBNet;
+			amount.CodeToEvaluate = "CStr(item * 2) & \" in VB\"";
+			using(TestGrid grid = new TestGrid(Rows(), amount))
+				Assert.Equal("16 in VB", grid[1, 0]);
+		}
+
+		[Theory]
+		[InlineData(CodeLanguage.CSharp)]
+		[InlineData(CodeLanguage.VBNet)]
+		public void ExpressionThatDoesNotCompileThrows(CodeLanguage language)
+		{
+			ApplicationException error = Assert.Throws<ApplicationException>(() => ExpressionEngine.Evaluate("item.Nope", 1m, language));
 			Assert.StartsWith("Could not compile:", error.Message);
 		}
 
