@@ -62,7 +62,6 @@ namespace Example
 			form.Size = new Size(1200, 240);
 			ExtendedDataGrid grid = new ExtendedDataGrid();
 			grid.Dock = DockStyle.Fill;
-			grid.FullRowSelect = true;
 
 			ExtendedDataGridTableStyle style = new ExtendedDataGridTableStyle();
 			style.MappingName = orders.GetType().Name;

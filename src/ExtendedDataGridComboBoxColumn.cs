@@ -139,6 +139,7 @@ namespace Lanreria.ExtendedDataGrid
 				Combo.Enabled = true;
 
 			Combo.Text = string.Empty;	
+			Combo.SelectedIndex = -1;
 			Rectangle newRect = Bounds;
 
 			// This is to remember the value to rollback incase of an esc key

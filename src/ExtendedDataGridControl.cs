@@ -87,13 +87,13 @@ namespace Lanreria.ExtendedDataGrid
 		}
 
 		/// <summary>
-		/// Ends the grid's edit for this column and row without aborting, then raises EndEdit.
-		/// ColumnStyle must be attached to a table style hosted in a grid.
+		/// Leaves editing, ends the grid's edit for this column and row without aborting, then raises
+		/// EndEdit. ColumnStyle must be attached to a table style hosted in a grid.
 		/// </summary>
 		public void SetNormalMode()
 		{			
-			this.ColumnStyle.DataGridTableStyle.DataGrid.EndEdit(this.ColumnStyle, this.RowNumber, false);
 			this.SetIsEditing(false);
+			this.ColumnStyle.DataGridTableStyle.DataGrid.EndEdit(this.ColumnStyle, this.RowNumber, false);
 			if(this.EndEdit != null)
 				this.EndEdit(this, EventArgs.Empty);
 		}

@@ -228,13 +228,15 @@ namespace Lanreria.ExtendedDataGrid
 			}
 		}
 		/// <summary>
-		/// Assumes Paint has already created a control for rowNum.
+		/// Assumes Paint has already created a control for rowNum. Only an editing control is
+		/// returned to normal mode, as the grid's EndEdit comes back here.
 		/// </summary>
 		protected override void Abort(int rowNum)
 		{
 			try
 			{
-				((ExtendedDataGridControl)controls[rowNum]).SetNormalMode();
+				if(((ExtendedDataGridControl)controls[rowNum]).IsEditing)
+					((ExtendedDataGridControl)controls[rowNum]).SetNormalMode();
 			}
 			catch(Exception ex)
 			{
@@ -243,14 +245,15 @@ namespace Lanreria.ExtendedDataGrid
 			}
 		}
 		/// <summary>
-		/// The hosted control owns the value. Committing only returns it to normal mode and
-		/// refreshes it, and always reports success.
+		/// The hosted control owns the value. Committing only returns an editing control to normal
+		/// mode and refreshes it, and always reports success.
 		/// </summary>
 		protected override bool Commit(CurrencyManager source, int rowNum)
 		{
 			try
 			{
-				((ExtendedDataGridControl)controls[rowNum]).SetNormalMode();
+				if(((ExtendedDataGridControl)controls[rowNum]).IsEditing)
+					((ExtendedDataGridControl)controls[rowNum]).SetNormalMode();
 				((ExtendedDataGridControl)controls[rowNum]).RefreshValues();
 				return true;
 			}

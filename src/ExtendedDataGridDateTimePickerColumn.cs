@@ -402,9 +402,9 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-            // The cell value reaches the picker as text, so its string form must be one the
-            // picker's Text setter accepts.
-            _DateTimePick.Text = GetText(GetColumnValueAtRow(Source, Rownum));
+            // The cell value reaches the picker as text parsed into Value, so its string form must
+            // be one DateTime.Parse accepts.
+            _DateTimePick.Value = DateTime.Parse(GetText(GetColumnValueAtRow(Source, Rownum)));
 
 
 

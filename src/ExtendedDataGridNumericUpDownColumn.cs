@@ -162,6 +162,11 @@ namespace Lanreria.ExtendedDataGrid
 			
 			// DBNull is shown as NullText, null as empty, and anything else through ToString.
 			_UpDown.Text = GetText(this.GetColumnValueAtRow(Source, Rownum));
+			// Text that parses also becomes Value, kept within Minimum and Maximum, since Mono's
+			// Text setter leaves Value as it was.
+			decimal number;
+			if(decimal.TryParse(_UpDown.Text, out number))
+				_UpDown.Value = Math.Min(Math.Max(number, _UpDown.Minimum), _UpDown.Maximum);
 
 			// Follows the grid's right-to-left setting.
 			_UpDown.RightToLeft = DataGridTableStyle.DataGrid.RightToLeft;

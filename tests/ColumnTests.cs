@@ -245,5 +245,99 @@ namespace Lanreria.ExtendedDataGrid.Tests
 				Assert.Equal("three", grid.Controls.OfType<ValueControl>().Single().Shown);
 			}
 		}
+
+		[Fact]
+		public void ComboBoxShowsTheCellItemAndWritesTheChosenOne()
+		{
+			ExtendedDataGridComboBoxColumn combo = Column<ExtendedDataGridComboBoxColumn>("Note");
+			combo.DataSource = new string[] { "A", "B", "C" };
+			Row[] rows = Rows();
+			rows[0].Note = "B";
+			using(TestGrid grid = new TestGrid(rows, Column<DataGridTextBoxColumn>("Name"), combo))
+			{
+				grid.Goto(0, 1);
+				ExtendedDataGridComboBox editor = grid.Editor<ExtendedDataGridComboBox>();
+				Assert.Equal("B", editor.Text);
+				grid.Goto(1, 0);
+				Assert.Equal("B", rows[0].Note);
+
+				grid.Goto(0, 1);
+				editor.SelectedIndex = 2;
+				grid.Goto(1, 0);
+				Assert.Equal("C", rows[0].Note);
+			}
+		}
+
+		[Fact]
+		public void NumericUpDownStepsFromTheCellNumber()
+		{
+			ExtendedDataGridNumericUpDownColumn upDown = Column<ExtendedDataGridNumericUpDownColumn>("Amount");
+			upDown.Increment = 5;
+			Row[] rows = Rows();
+			using(TestGrid grid = new TestGrid(rows, Column<DataGridTextBoxColumn>("Name"), upDown))
+			{
+				grid.Goto(0, 1);
+				ExtendedDataGridNumericUpDown editor = grid.Editor<ExtendedDataGridNumericUpDown>();
+				Assert.Equal(7m, editor.Value);
+				editor.UpButton();
+				grid.Goto(1, 0);
+				Assert.Equal(12m, rows[0].Amount);
+
+				grid.Goto(1, 1);
+				grid.Goto(0, 0);
+				Assert.Equal(8m, rows[1].Amount);
+			}
+		}
+
+		[Fact]
+		public void DateTimePickerShowsAndWritesTheDate()
+		{
+			Row[] rows = Rows();
+			using(TestGrid grid = new TestGrid(rows, Column<DataGridTextBoxColumn>("Name"), Column<ExtendedDataGridDateTimePickerColumn>("Due")))
+			{
+				grid.Goto(0, 1);
+				ExtendedDataGridDateTimePicker editor = grid.Editor<ExtendedDataGridDateTimePicker>();
+				Assert.Equal(new DateTime(2026, 1, 2), editor.Value);
+				editor.Value = new DateTime(2026, 1, 14);
+				grid.Goto(1, 0);
+				Assert.Equal(new DateTime(2026, 1, 14), rows[0].Due);
+			}
+		}
+
+		[Fact]
+		public void ControlEditsItsRowAndEndsWhenTheGridMovesOn()
+		{
+			ExtendedDataGridControlColumn column = Column<ExtendedDataGridControlColumn>("Name");
+			column.Control = typeof(ValueControl);
+			Row[] rows = Rows();
+			using(TestGrid grid = new TestGrid(rows, Column<DataGridTextBoxColumn>("Note"), column))
+			{
+				ValueControl[] controls = grid.Controls.OfType<ValueControl>().OrderBy(c => c.Shown).ToArray();
+				ValueControl one = controls[0];
+				bool? editingAtBegin = null, editingAtEnd = null;
+				one.BeginEdit += delegate { editingAtBegin = one.IsEditing; };
+				one.EndEdit += delegate { editingAtEnd = one.IsEditing; };
+
+				one.SetEditMode();
+				TestGrid.Pump();
+				Assert.True(editingAtBegin);
+				Assert.True(one.IsEditing);
+				one.CellValue = "changed";
+				Assert.Equal("changed", rows[0].Name);
+
+				grid.Goto(1, 0);
+				Assert.False(editingAtEnd);
+				Assert.False(one.IsEditing);
+
+				// On a read-only column a click only makes the row current.
+				column.ReadOnly = true;
+				editingAtBegin = null;
+				grid.Goto(1, 0);
+				one.RaiseClick();
+				TestGrid.Pump();
+				Assert.Null(editingAtBegin);
+				Assert.Equal(0, grid.CurrentRowIndex);
+			}
+		}
 	}
 }
