@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static Lanreria.ExtendedDataGrid.Tests.TestGrid;
 
 namespace Lanreria.ExtendedDataGrid.Tests
 {
@@ -33,14 +34,6 @@ namespace Lanreria.ExtendedDataGrid.Tests
 			return new Row[] {
 				new Row { Name = "one", Amount = 7, Due = new DateTime(2026, 1, 2), Done = 30, Note = "x" },
 				new Row { Name = "two", Amount = 8, Due = new DateTime(2026, 1, 3), Done = 60, Note = "y" } };
-		}
-
-		static T Column<T>(string mappingName) where T : DataGridColumnStyle, new()
-		{
-			T column = new T();
-			column.MappingName = mappingName;
-			column.Width = 120;
-			return column;
 		}
 
 		static bool Has(Bitmap cell, Color color)

@@ -5,6 +5,7 @@ using System.Drawing.Design;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static Lanreria.ExtendedDataGrid.Tests.TestGrid;
 
 namespace Lanreria.ExtendedDataGrid.Tests
 {
@@ -18,17 +19,10 @@ namespace Lanreria.ExtendedDataGrid.Tests
 				new Row { Name = "a much longer name", Amount = 9 } };
 		}
 
-		static DataGridTextBoxColumn Text(string mappingName)
-		{
-			DataGridTextBoxColumn column = new DataGridTextBoxColumn();
-			column.MappingName = mappingName;
-			return column;
-		}
-
 		[Fact]
 		public void FullRowSelectSelectsTheClickedRowOnlyWhenOn()
 		{
-			using(TestGrid grid = new TestGrid(Rows(), Text("Name"), Text("Amount")))
+			using(TestGrid grid = new TestGrid(Rows(), Column<DataGridTextBoxColumn>("Name"), Column<DataGridTextBoxColumn>("Amount")))
 			{
 				grid.MouseDownAt(1, 1);
 				Assert.False(grid.IsSelected(1));
@@ -60,7 +54,7 @@ namespace Lanreria.ExtendedDataGrid.Tests
 		[Fact]
 		public void FillColumnWidensTheLastColumnToTheClientArea()
 		{
-			using(TestGrid grid = new TestGrid(Rows(), Text("Name"), Text("Amount")))
+			using(TestGrid grid = new TestGrid(Rows(), Column<DataGridTextBoxColumn>("Name"), Column<DataGridTextBoxColumn>("Amount")))
 			{
 				grid.Style.GridColumnStyles[0].Width = 90;
 				grid.Style.FillColumn(1);
@@ -77,7 +71,7 @@ namespace Lanreria.ExtendedDataGrid.Tests
 		[Fact]
 		public void AutoSizeColumnTakesTheWidestTextPlusEight()
 		{
-			using(TestGrid grid = new TestGrid(Rows(), Text("Name"), Text("Amount")))
+			using(TestGrid grid = new TestGrid(Rows(), Column<DataGridTextBoxColumn>("Name"), Column<DataGridTextBoxColumn>("Amount")))
 			using(Graphics g = grid.CreateGraphics())
 			{
 				grid.Style.AutoSizeColumn(0);

@@ -43,6 +43,14 @@ namespace Lanreria.ExtendedDataGrid.Tests
 			Pump();
 		}
 
+		public static T Column<T>(string mappingName) where T : DataGridColumnStyle, new()
+		{
+			T column = new T();
+			column.MappingName = mappingName;
+			column.Width = 120;
+			return column;
+		}
+
 		public static void Pump()
 		{
 			for(int i = 0; i < 5; i++)
