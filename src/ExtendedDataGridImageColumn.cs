@@ -113,7 +113,7 @@ namespace Lanreria.ExtendedDataGrid
 				// The text area starts after the image and the gap. For example, a cell at X 0
 				// with DefaultImageWidth 16 and Space 5 starts its text at X 21.
 				bounds.X= bounds.X + imgRect.Width + Space;
-				bounds.Width= bounds.Width - imgRect.Width;
+				bounds.Width= bounds.Width - imgRect.Width - Space;
 				if(this.DrawText)
 					base.Paint(g, bounds, source, rowNum, backBrush, foreBrush, alignToRight);
 				else
@@ -127,10 +127,10 @@ namespace Lanreria.ExtendedDataGrid
 				// If the ImageHeight is set, we can't let the image escape the cell.
 				if(ImageHeight > 0 )
 				{
-					// Only the height is forced. The width stays the image's own width, and
-					// DrawImage scales the image into that rectangle. Any cell area below the
-					// image is filled with the background.
-					imgRect= new Rectangle(bounds.X, bounds.Y, img.Size.Width, ImageHeight);
+					// Only the height is forced, and no higher than the cell. The width stays the
+					// image's own width, and DrawImage scales the image into that rectangle. Any
+					// cell area below the image is filled with the background.
+					imgRect= new Rectangle(bounds.X, bounds.Y, img.Size.Width, Math.Min(ImageHeight, bounds.Height));
 					g.FillRectangle(backBrush, imgRect);
 					g.DrawImage(img, imgRect);
 					if(ImageHeight< bounds.Height)
@@ -150,7 +150,7 @@ namespace Lanreria.ExtendedDataGrid
 				Rectangle spcBorder= new Rectangle(bounds.X + img.Size.Width, bounds.Y, Space, bounds.Height);
 				g.FillRectangle(backBrush, spcBorder);
 				bounds.X= bounds.X + imgRect.Width + Space;
-				bounds.Width= bounds.Width - imgRect.Width;
+				bounds.Width= bounds.Width - imgRect.Width - Space;
 				if(this.DrawText)
 					base.Paint(g, bounds, source, rowNum, backBrush, foreBrush, alignToRight);
 				else

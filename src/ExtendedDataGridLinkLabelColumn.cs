@@ -83,12 +83,14 @@ namespace Lanreria.ExtendedDataGrid
 			Brush fore= new SolidBrush(Color.Blue);
 			
 			g.FillRectangle(backBrush, bounds);
-			// An empty LinkLabelText shows the column value, which must not be null. Any other
+			// An empty LinkLabelText shows the column value, a null one as empty text. Any other
 			// text is shown the same on every row.
 			if(LinkLabelText== string.Empty)
-				g.DrawString(GetColumnValueAtRow(source, rowNum).ToString(), fnt, fore, (float)bounds.X, (float)(bounds.Y +OffSet));
+				g.DrawString(Convert.ToString(GetColumnValueAtRow(source, rowNum)), fnt, fore, (float)bounds.X, (float)(bounds.Y +OffSet));
 			else
 				g.DrawString(LinkLabelText, fnt, fore, (float)bounds.X, (float)(bounds.Y +OffSet));
+			fnt.Dispose();
+			fore.Dispose();
 		}
 		/// <summary>
 		/// Empty so clicking a cell never opens the text box and the text stays painted as a link.

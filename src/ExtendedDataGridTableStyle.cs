@@ -107,12 +107,14 @@ namespace Lanreria.ExtendedDataGrid
 
             int sumWidth = rowHeaderWidth;
 
-            // The loop stops before the last column. Example: client width 600 and scroll bar 17
-            // give a total of 579; a row header of 40 and columns of 100 and 150 sum to 290, so
-            // the filled column gets 289.
-            for (int index = 0; index < GridColumnStyles.Count - 1; index++)
+            // The filled column's own width is left out. Example: client width 600 and scroll bar
+            // 17 give a total of 579; a row header of 40 and other columns of 100 and 150 sum to
+            // 290, so the filled column gets 289.
+            for (int index = 0; index < GridColumnStyles.Count; index++)
 
-                sumWidth += GridColumnStyles[index].Width;
+                if (index != columnIndex)
+
+                    sumWidth += GridColumnStyles[index].Width;
 
 
 
@@ -159,7 +161,8 @@ namespace Lanreria.ExtendedDataGrid
             {
 
                 // The 500 layout width makes longer text wrap, so no measured width exceeds 500.
-                sizeNeeded = formGraphics.MeasureString(DataGrid[intCounter, column].ToString(), DataGrid.Font, 500, _sf);
+                // A null cell measures as empty text.
+                sizeNeeded = formGraphics.MeasureString(Convert.ToString(DataGrid[intCounter, column]), DataGrid.Font, 500, _sf);
 
                 if (sizeNeeded.Width > layoutrectwidth)
 
@@ -168,6 +171,8 @@ namespace Lanreria.ExtendedDataGrid
             }
 
             formGraphics.Dispose();
+
+            _sf.Dispose();
 
             // Example: a widest text of 120.6 truncates to 120 and becomes 128. With no visible
             // rows the width becomes 8.

@@ -109,8 +109,12 @@ namespace Lanreria.ExtendedDataGrid.Tests
 			object clicked = null;
 			link.LinkLabelColumnClick += delegate(object sender, LinkLabelColumnEventArgs e) { clicked = e.RowValue; };
 			Row[] rows = Rows();
+			rows[0].Name = null;
 			using(TestGrid grid = new TestGrid(rows, link, Column<DataGridTextBoxColumn>("Note")))
 			{
+				// A row with no value paints an empty link.
+				grid.Cell(0, 0);
+
 				grid.Goto(1, 1);
 				grid.MouseUpAt(1, 1);
 				Assert.Null(clicked);

@@ -52,7 +52,7 @@ namespace Lanreria.ExtendedDataGrid.Tests
 		}
 
 		[Fact]
-		public void FillColumnWidensTheLastColumnToTheClientArea()
+		public void FillColumnWidensTheColumnToTheClientArea()
 		{
 			using(TestGrid grid = new TestGrid(Rows(), Column<DataGridTextBoxColumn>("Name"), Column<DataGridTextBoxColumn>("Amount")))
 			{
@@ -65,13 +65,20 @@ namespace Lanreria.ExtendedDataGrid.Tests
 				grid.Style.GridColumnStyles[0].Width = 2000;
 				grid.Style.FillColumn(1);
 				Assert.Equal(expected, grid.Style.GridColumnStyles[1].Width);
+
+				// Filling a column that is not the last leaves out its own width, not the last one's.
+				grid.Style.GridColumnStyles[1].Width = 90;
+				grid.Style.FillColumn(0);
+				Assert.Equal(expected, grid.Style.GridColumnStyles[0].Width);
 			}
 		}
 
 		[Fact]
 		public void AutoSizeColumnTakesTheWidestTextPlusEight()
 		{
-			using(TestGrid grid = new TestGrid(Rows(), Column<DataGridTextBoxColumn>("Name"), Column<DataGridTextBoxColumn>("Amount")))
+			Row[] rows = Rows();
+			rows[0].Name = null;
+			using(TestGrid grid = new TestGrid(rows, Column<DataGridTextBoxColumn>("Name"), Column<DataGridTextBoxColumn>("Amount")))
 			using(Graphics g = grid.CreateGraphics())
 			{
 				grid.Style.AutoSizeColumn(0);
