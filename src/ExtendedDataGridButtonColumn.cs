@@ -126,7 +126,7 @@ namespace Lanreria.ExtendedDataGrid
 			// later.
 			this.InEdit = true;
 
-			if(this.ReadOnly)
+			if(this.ReadOnly || ReadOnly)
 				this._Button.Enabled = false;
 			else
 				this._Button.Enabled = true;
@@ -182,7 +182,7 @@ namespace Lanreria.ExtendedDataGrid
 		/// </summary>
 		protected override int GetPreferredHeight(Graphics g, object Value)
 		{
-			int counter=0;
+			int counter=-1;
 			int lines=0;
 			string tmp =GetText(Value);
 			
@@ -222,6 +222,8 @@ namespace Lanreria.ExtendedDataGrid
 				this.DataGridTableStyle.DataGrid.Font, 
 				foreBrush, 
 				new Rectangle(Bounds.X, Bounds.Y+2, Bounds.Width, Bounds.Height));
+			backBrush.Dispose();
+			foreBrush.Dispose();
 		}
 
 		/// <summary>

@@ -133,7 +133,7 @@ namespace Lanreria.ExtendedDataGrid
 	
 		protected override void Edit(CurrencyManager Source, int Rownum, Rectangle Bounds, bool ReadOnly, string InstantText, bool CellIsVisible)
 		{
-			if( this.ReadOnly )
+			if( this.ReadOnly || ReadOnly )
 				Combo.Enabled = false;
 			else
 				Combo.Enabled = true;
@@ -160,9 +160,9 @@ namespace Lanreria.ExtendedDataGrid
 				Combo.Visible = false;
 			}
 			
-			// With a DisplayMember, the cell text is matched through SelectedValue; without one,
+			// With a ValueMember, the cell text is matched through SelectedValue; without one,
 			// it is matched against the items themselves.
-			if( Combo.DisplayMember != string.Empty )
+			if( Combo.ValueMember != string.Empty )
 				Combo.SelectedValue = this.GetText(this.GetColumnValueAtRow(Source, Rownum));
 			else
 				Combo.SelectedItem = this.GetText(this.GetColumnValueAtRow(Source, Rownum));
@@ -202,12 +202,12 @@ namespace Lanreria.ExtendedDataGrid
 		}
 
 		/// <summary>
-		/// Counts lines by "\r\n". The search starts at counter+1, so a break at index 0 is not
-		/// counted. Example: "a\r\nb" gives 2 lines and a height of 2 * FontHeight - 1.
+		/// Counts lines by "\r\n". The search starts at counter+1, from index 0 on. Example:
+		/// "a\r\nb" gives 2 lines and a height of 2 * FontHeight - 1.
 		/// </summary>
 		protected override int GetPreferredHeight(Graphics g, object Value)
 		{
-			int counter=0;
+			int counter=-1;
 			int lines=0;
 			string tmp = GetText(Value);
 			
@@ -247,6 +247,8 @@ namespace Lanreria.ExtendedDataGrid
 
 			g.FillRectangle(backBrush, Bounds);
 			g.DrawString(text, this.DataGridTableStyle.DataGrid.Font, foreBrush, new Rectangle(Bounds.X, Bounds.Y+2, Bounds.Width, Bounds.Height));
+			backBrush.Dispose();
+			foreBrush.Dispose();
 		}
 
 		protected override void Paint(Graphics g, Rectangle Bounds, CurrencyManager Source, int RowNum, Brush BackBrush, Brush ForeBrush, bool AlignToRight)

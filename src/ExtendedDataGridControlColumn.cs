@@ -374,6 +374,7 @@ namespace Lanreria.ExtendedDataGrid
 						base.DataGridTableStyle.DataGrid.SizeChanged += new EventHandler(HideAllControls);
 						// Only this path listens for DataSourceChanged.
 						base.DataGridTableStyle.DataGrid.DataSourceChanged+=new EventHandler(DataGrid_DataSourceChanged);
+						attachedToDataGridEvents= true;
 					}
 				}
 			}

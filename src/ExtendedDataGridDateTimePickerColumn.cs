@@ -344,9 +344,9 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-            // Follows the column's ReadOnly property; the ReadOnly argument of this call is not
-            // read.
-            if (this.ReadOnly)
+            // Disabled when the column's ReadOnly property or the ReadOnly argument of this call is
+            // set.
+            if (this.ReadOnly || ReadOnly)
 
                 _DateTimePick.Enabled = false;
 
@@ -402,9 +402,11 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-            // The cell value reaches the picker as text parsed into Value, so its string form must
-            // be one DateTime.Parse accepts.
-            _DateTimePick.Value = DateTime.Parse(GetText(GetColumnValueAtRow(Source, Rownum)));
+            // The cell value reaches the picker as text parsed into Value. Text that does not parse,
+            // such as an empty cell's, shows the present date.
+            DateTime date;
+
+            _DateTimePick.Value = DateTime.TryParse(GetText(GetColumnValueAtRow(Source, Rownum)), out date) ? date : DateTime.Now;
 
 
 
@@ -473,7 +475,7 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-            int f = 0;
+            int f = -1;
 
             int lines = 0;
 
@@ -486,7 +488,7 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-                f = _t.IndexOf("r\n", f + 1);
+                f = _t.IndexOf("\r\n", f + 1);
 
                 lines++;
 
@@ -565,6 +567,10 @@ namespace Lanreria.ExtendedDataGrid
             // Text starts 2 pixels below the cell top in a rectangle of full cell height, so it
             // may reach 2 pixels past the bottom.
             g.DrawString(s, this.DataGridTableStyle.DataGrid.Font, f, new Rectangle(Bounds.X, Bounds.Y + 2, Bounds.Width, Bounds.Height));
+
+            b.Dispose();
+
+            f.Dispose();
 
 
 

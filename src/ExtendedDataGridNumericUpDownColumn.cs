@@ -137,9 +137,8 @@ namespace Lanreria.ExtendedDataGrid
 			// Clears any selection before the new cell's text is loaded.
 			_UpDown.Select(0,0);			
 			InEdit = true;
-			// The column's ReadOnly property decides whether the editor is enabled, not the
-			// readOnly argument.
-			if(this.ReadOnly)
+			// The editor is disabled when the column or the grid is read-only.
+			if(this.ReadOnly || ReadOnly)
 				_UpDown.Enabled = false;			
 			else
 				_UpDown.Enabled = true;			
@@ -162,6 +161,9 @@ namespace Lanreria.ExtendedDataGrid
 			
 			// DBNull is shown as NullText, null as empty, and anything else through ToString.
 			_UpDown.Text = GetText(this.GetColumnValueAtRow(Source, Rownum));
+			// Text typed to start the edit replaces the stored value's text.
+			if(InstantText != null)
+				_UpDown.Text = InstantText;
 			// Text that parses also becomes Value, kept within Minimum and Maximum, since Mono's
 			// Text setter leaves Value as it was.
 			decimal number;
@@ -196,12 +198,12 @@ namespace Lanreria.ExtendedDataGrid
 		/// </summary>
 		protected override int GetPreferredHeight(Graphics g, object Value)
 		{
-			int CurLoc = 0;
+			int CurLoc = -1;
 			int RetVal = 0;
 			string Text = GetText(Value);
 			do
 			{
-				CurLoc = Text.IndexOf("r\n",CurLoc + 1);
+				CurLoc = Text.IndexOf("\r\n",CurLoc + 1);
 				RetVal ++;
 			}while (CurLoc != -1);
 			return (base.FontHeight * RetVal) + yMargin;
@@ -233,6 +235,8 @@ namespace Lanreria.ExtendedDataGrid
 			g.FillRectangle(backBrush, Bounds);
 			// The text sits 2 pixels below the cell top and is laid out within the cell rectangle.
 			g.DrawString(Text, DataGridTableStyle.DataGrid.Font , ForeBrush, new Rectangle(Bounds.X, Bounds.Y + 2, Bounds.Width, Bounds.Height));
+			backBrush.Dispose();
+			ForeBrush.Dispose();
 		}
 		protected override void Paint(Graphics g, Rectangle Bounds, CurrencyManager Source, int RowNum, Brush BackBrush, Brush ForeBrush, bool AlignToRight)
 		{			

@@ -176,9 +176,9 @@ namespace Lanreria.ExtendedDataGrid
 
             _Bar.Visible = true;
 
-            // The cell value must be a boxed int within Minimum to Maximum; null, DBNull, other
-            // types or values out of range throw here.
-            _Bar.Value = (int)GetColumnValueAtRow(Source, Rownum);
+            // A boxed int must lie within Minimum to Maximum, or it throws here; null, DBNull and
+            // other types show Minimum.
+            _Bar.Value = GetColumnValueAtRow(Source, Rownum) as int? ?? _Bar.Minimum;
 
 
 
@@ -229,7 +229,7 @@ namespace Lanreria.ExtendedDataGrid
 
         {
 
-            int f = 0;
+            int f = -1;
 
             int lines = 0;
 
@@ -242,7 +242,7 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-                f = _t.IndexOf("r\n", f + 1);
+                f = _t.IndexOf("\r\n", f + 1);
 
                 lines++;
 
@@ -317,6 +317,10 @@ namespace Lanreria.ExtendedDataGrid
 
             }
 
+            b.Dispose();
+
+            f.Dispose();
+
         }
 
 
@@ -356,6 +360,10 @@ namespace Lanreria.ExtendedDataGrid
                 _Bar.Update();
 
             }
+
+            b.Dispose();
+
+            f.Dispose();
 
         }
 

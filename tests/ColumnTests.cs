@@ -205,6 +205,10 @@ namespace Lanreria.ExtendedDataGrid.Tests
 				editor.Text = "pressed";
 				grid.Goto(0, 1);
 				Assert.Equal("pressed", rows[1].Name);
+
+				// An empty caption sizes its row.
+				rows[0].Name = "";
+				grid.DoubleClickRowBorder(0);
 			}
 		}
 
@@ -222,6 +226,15 @@ namespace Lanreria.ExtendedDataGrid.Tests
 				bar.PerformStep();
 				bar.Increment(10);
 				Assert.Equal(75, editor.Value);
+			}
+
+			// A value that is not an int shows Minimum.
+			ExtendedDataGridProgressBarColumn note = Column<ExtendedDataGridProgressBarColumn>("Note");
+			note.Minimum = 10;
+			using(TestGrid grid = new TestGrid(Rows(), Column<DataGridTextBoxColumn>("Name"), note))
+			{
+				grid.Goto(0, 1);
+				Assert.Equal(10, grid.Editor<ProgressBar>().Value);
 			}
 		}
 
@@ -262,6 +275,15 @@ namespace Lanreria.ExtendedDataGrid.Tests
 				editor.SelectedIndex = 2;
 				grid.Goto(1, 0);
 				Assert.Equal("C", rows[0].Note);
+
+				// With a DisplayMember and no ValueMember, the cell text is matched against the items.
+				combo.DisplayMember = "Length";
+				grid.Goto(0, 1);
+				Assert.Equal("C", editor.SelectedItem);
+
+				grid.ReadOnly = true;
+				grid.Goto(1, 1);
+				Assert.False(editor.Enabled);
 			}
 		}
 
@@ -283,6 +305,10 @@ namespace Lanreria.ExtendedDataGrid.Tests
 				grid.Goto(1, 1);
 				grid.Goto(0, 0);
 				Assert.Equal(8m, rows[1].Amount);
+
+				grid.ReadOnly = true;
+				grid.Goto(1, 1);
+				Assert.False(editor.Enabled);
 			}
 		}
 
@@ -298,6 +324,17 @@ namespace Lanreria.ExtendedDataGrid.Tests
 				editor.Value = new DateTime(2026, 1, 14);
 				grid.Goto(1, 0);
 				Assert.Equal(new DateTime(2026, 1, 14), rows[0].Due);
+
+				grid.ReadOnly = true;
+				grid.Goto(1, 1);
+				Assert.False(editor.Enabled);
+			}
+
+			// A cell whose text is no date shows today's.
+			using(TestGrid grid = new TestGrid(Rows(), Column<DataGridTextBoxColumn>("Name"), Column<ExtendedDataGridDateTimePickerColumn>("Note")))
+			{
+				grid.Goto(0, 1);
+				Assert.Equal(DateTime.Today, grid.Editor<ExtendedDataGridDateTimePicker>().Value.Date);
 			}
 		}
 

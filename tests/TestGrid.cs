@@ -68,6 +68,15 @@ namespace Lanreria.ExtendedDataGrid.Tests
 		public void MouseMoveAt(int row, int column) { OnMouseMove(At(row, column)); Pump(); }
 
 		/// <summary>
+		/// Double-clicks the lower border of a row's header, which sizes the row to its cells.
+		/// </summary>
+		public void DoubleClickRowBorder(int row)
+		{
+			OnMouseDown(new MouseEventArgs(MouseButtons.Left, 2, RowHeaderWidth / 2, GetCellBounds(row, 0).Bottom - 1, 0));
+			Pump();
+		}
+
+		/// <summary>
 		/// Makes a cell current, which starts its column's Edit, and lets the grid settle.
 		/// </summary>
 		public void Goto(int row, int column)
