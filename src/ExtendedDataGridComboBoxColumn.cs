@@ -202,8 +202,8 @@ namespace Lanreria.ExtendedDataGrid
 		}
 
 		/// <summary>
-		/// Counts lines by "\r\n". The search starts at counter+1, from index 0 on. Example:
-		/// "a\r\nb" gives 2 lines and a height of 2 * FontHeight - 1.
+		/// Counts lines by "\r\n", searching from index 0. Example: "a\r\nb" gives 2 lines and a
+		/// height of 2 * FontHeight - 1.
 		/// </summary>
 		protected override int GetPreferredHeight(Graphics g, object Value)
 		{
