@@ -24,17 +24,17 @@ namespace Lanreria.ExtendedDataGrid
 			Assembly ass;
 			// The key is the type's full name followed by the code, e.g. "Shop.Order" +
 			// "item.Total * 2" gives "Shop.Orderitem.Total * 2".
-			string guid = item.GetType().FullName + code;
+			string key = item.GetType().FullName + code;
 			// If the compiled assembly already is in cache, use it.
-			if( AssemblyCache.ContainsKey( guid ) )
-				ass = AssemblyCache.GetAssembly( guid );
+			if( AssemblyCache.ContainsKey( key ) )
+				ass = AssemblyCache.GetAssembly( key );
 			else
 			{
-				ass = CreateNewAssemble( code, item, language );
-				AssemblyCache.Add( ass, guid );
+				ass = CreateNewAssembly( code, item, language );
+				AssemblyCache.Add( ass, key );
 			}
 
-			// These names must match the namespace, class and method built in CreateNewAssemble.
+			// These names must match the namespace, class and method built in CreateNewAssembly.
 			Type type = ass.GetType( "Temp.TempClass" );
 			object instance = Activator.CreateInstance( type );
 			MethodInfo methodToEvaluate = type.GetMethod( "GetValue" );
@@ -47,7 +47,7 @@ namespace Lanreria.ExtendedDataGrid
 		/// type&gt; item) { return &lt;code&gt;; } } }" and compiles it in memory. The code is
 		/// inserted verbatim, so it must be a single expression in the chosen language.
 		/// </summary>
-		private static Assembly CreateNewAssemble( string code, object item, CodeLanguage language )
+		private static Assembly CreateNewAssembly( string code, object item, CodeLanguage language )
 		{
 			// Namespace: Temp
 			// Classname: TempClass
@@ -90,10 +90,10 @@ namespace Lanreria.ExtendedDataGrid
 			switch( language )
 			{
 				case CodeLanguage.CSharp:
-					comp = ( (CodeDomProvider) new CSharpCodeProvider() ).CreateCompiler();
+					comp = new CSharpCodeProvider().CreateCompiler();
 					break;
 				case CodeLanguage.VBNet:
-					comp = ( (CodeDomProvider) new VBCodeProvider() ).CreateCompiler();
+					comp = new VBCodeProvider().CreateCompiler();
 					break;
 			}
 			
