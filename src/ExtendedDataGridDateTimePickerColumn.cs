@@ -475,11 +475,11 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-            int f = -1;
+            int counter = -1;
 
             int lines = 0;
 
-            string _t = GetText(Value);
+            string text = GetText(Value);
 
             // lines is one more than the number of matches found, so it is never below one.
             do
@@ -488,13 +488,13 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-                f = _t.IndexOf("\r\n", f + 1);
+                counter = text.IndexOf("\r\n", counter + 1);
 
                 lines++;
 
 
 
-            } while (f != -1);
+            } while (counter != -1);
 
 
 
@@ -510,17 +510,17 @@ namespace Lanreria.ExtendedDataGrid
 
             // Example: text measuring 70.3 wide rounds up to 71 and becomes 72 when grid lines are
             // solid.
-            Size s = Size.Ceiling(g.MeasureString(this.GetText(Value), this.DataGridTableStyle.DataGrid.Font));
+            Size size = Size.Ceiling(g.MeasureString(this.GetText(Value), this.DataGridTableStyle.DataGrid.Font));
 
 
 
-            s.Width += ((xMargin * 2) + DataGridTableGridLineWidth);
+            size.Width += ((xMargin * 2) + DataGridTableGridLineWidth);
 
-            s.Height += yMargin;
+            size.Height += yMargin;
 
 
 
-            return s;
+            return size;
 
         }
 
@@ -546,31 +546,31 @@ namespace Lanreria.ExtendedDataGrid
 
 
             // Uses the table style's colours, so this overload ignores selection colouring.
-            Brush b = (new SolidBrush(this.DataGridTableStyle.BackColor));
+            Brush backBrush = new SolidBrush(this.DataGridTableStyle.BackColor);
 
-            Brush f = (new SolidBrush(this.DataGridTableStyle.ForeColor));
-
-
-
-            string s = GetText(GetColumnValueAtRow(Source, RowNum));
+            Brush foreBrush = new SolidBrush(this.DataGridTableStyle.ForeColor);
 
 
+
+            string text = GetText(GetColumnValueAtRow(Source, RowNum));
 
 
 
 
 
-            g.FillRectangle(b, Bounds);
+
+
+            g.FillRectangle(backBrush, Bounds);
 
 
 
             // Text starts 2 pixels below the cell top in a rectangle of full cell height, so it
             // may reach 2 pixels past the bottom.
-            g.DrawString(s, this.DataGridTableStyle.DataGrid.Font, f, new Rectangle(Bounds.X, Bounds.Y + 2, Bounds.Width, Bounds.Height));
+            g.DrawString(text, this.DataGridTableStyle.DataGrid.Font, foreBrush, new Rectangle(Bounds.X, Bounds.Y + 2, Bounds.Width, Bounds.Height));
 
-            b.Dispose();
+            backBrush.Dispose();
 
-            f.Dispose();
+            foreBrush.Dispose();
 
 
 
@@ -584,7 +584,7 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-            string s = GetText(GetColumnValueAtRow(Source, RowNum));
+            string text = GetText(GetColumnValueAtRow(Source, RowNum));
 
 
 
@@ -594,7 +594,7 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-            g.DrawString(s, this.DataGridTableStyle.DataGrid.Font, ForeBrush, new Rectangle(Bounds.X, Bounds.Y + 2, Bounds.Width, Bounds.Height));
+            g.DrawString(text, this.DataGridTableStyle.DataGrid.Font, ForeBrush, new Rectangle(Bounds.X, Bounds.Y + 2, Bounds.Width, Bounds.Height));
 
 
 

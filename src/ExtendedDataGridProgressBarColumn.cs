@@ -229,11 +229,11 @@ namespace Lanreria.ExtendedDataGrid
 
         {
 
-            int f = -1;
+            int counter = -1;
 
             int lines = 0;
 
-            string _t = GetText(Value);
+            string text = GetText(Value);
 
             // lines is one more than the number of matches found, so it is never below one.
             do
@@ -242,13 +242,13 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-                f = _t.IndexOf("\r\n", f + 1);
+                counter = text.IndexOf("\r\n", counter + 1);
 
                 lines++;
 
 
 
-            } while (f != -1);
+            } while (counter != -1);
 
 
 
@@ -262,17 +262,17 @@ namespace Lanreria.ExtendedDataGrid
 
         {
 
-            Size s = Size.Ceiling(g.MeasureString(this.GetText(Value), this.DataGridTableStyle.DataGrid.Font));
+            Size size = Size.Ceiling(g.MeasureString(this.GetText(Value), this.DataGridTableStyle.DataGrid.Font));
 
 
 
-            s.Width += ((xMargin * 2) + DataGridTableGridLineWidth);
+            size.Width += ((xMargin * 2) + DataGridTableGridLineWidth);
 
-            s.Height += yMargin;
+            size.Height += yMargin;
 
 
 
-            return s;
+            return size;
 
         }
 
@@ -283,15 +283,13 @@ namespace Lanreria.ExtendedDataGrid
 
 
 
-            Brush b = (new SolidBrush(this.DataGridTableStyle.BackColor));
-
-            Brush f = (new SolidBrush(this.DataGridTableStyle.ForeColor));
+            Brush backBrush = new SolidBrush(this.DataGridTableStyle.BackColor);
 
 
 
 
 
-            g.FillRectangle(b, Bounds);
+            g.FillRectangle(backBrush, Bounds);
 
 
 
@@ -317,9 +315,7 @@ namespace Lanreria.ExtendedDataGrid
 
             }
 
-            b.Dispose();
-
-            f.Dispose();
+            backBrush.Dispose();
 
         }
 
@@ -329,15 +325,13 @@ namespace Lanreria.ExtendedDataGrid
 
         {
 
-            Brush b = (new SolidBrush(this.DataGridTableStyle.BackColor));
-
-            Brush f = (new SolidBrush(this.DataGridTableStyle.ForeColor));
+            Brush backBrush = new SolidBrush(this.DataGridTableStyle.BackColor);
 
 
 
 
 
-            g.FillRectangle(b, Bounds);
+            g.FillRectangle(backBrush, Bounds);
 
 
 
@@ -361,9 +355,7 @@ namespace Lanreria.ExtendedDataGrid
 
             }
 
-            b.Dispose();
-
-            f.Dispose();
+            backBrush.Dispose();
 
         }
 
