@@ -333,11 +333,7 @@ namespace Lanreria.ExtendedDataGrid
 		/// </summary>
 		private void _Button_MouseUp(object sender, MouseEventArgs e)
 		{
-			//get the current cell details
 			BindingManagerBase cm;
-			Point p = new Point(e.X, e.Y);
-			DataGrid.HitTestInfo hti = this.DataGridTableStyle.DataGrid.HitTest(p);
-
 			cm = this.DataGridTableStyle.DataGrid.BindingContext[this.DataGridTableStyle.DataGrid.DataSource, this.DataGridTableStyle.DataGrid.DataMember];
 			ButtonColumnEventArgs bcea = new ButtonColumnEventArgs(cm.Current);
 

@@ -105,8 +105,6 @@ namespace Lanreria.ExtendedDataGrid
 			object newValue = null;
 			try
 			{
-				string valFromControl= _UpDown.Text;
-				
 				// Value is a decimal. If writing it to the source throws, the edit ends and Commit
 				// returns false.
 				newValue= _UpDown.Value;
