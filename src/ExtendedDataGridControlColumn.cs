@@ -40,7 +40,7 @@ namespace Lanreria.ExtendedDataGrid
 		/// Returned by GetMinimumHeight. Rows using this column are at least this many pixels tall,
 		/// and 0 sets no lower limit of its own.
 		/// </summary>
-		private int _minumumHeight= 0;
+		private int _minimumHeight= 0;
 
 		/// <summary>
 		/// When null, Paint uses the parameterless constructor of the control type. Otherwise
@@ -118,8 +118,8 @@ namespace Lanreria.ExtendedDataGrid
 		[DefaultValue(0)]
 		public int MinumumHeight
 		{
-			get{return _minumumHeight;}
-			set{_minumumHeight= value;}
+			get{return _minimumHeight;}
+			set{_minimumHeight= value;}
 		}
 
 		/// <summary>
