@@ -71,7 +71,7 @@ namespace Lanreria.ExtendedDataGrid
 			g.FillRectangle(fmtEventArgs.BackBrush, bounds);
 			// The drawn text always comes from the column value, so CellValue changes made in a
 			// handler are not shown. The column value must not be null.
-			g.DrawString(GetColumnValueAtRow(source, rowNum).ToString(), fmtEventArgs.TextFont, fmtEventArgs.ForeBrush, (float)bounds.X, (float)(bounds.Y+OffSet));
+			g.DrawString(GetColumnValueAtRow(source, rowNum).ToString(), fmtEventArgs.TextFont, fmtEventArgs.ForeBrush, bounds.X, bounds.Y+OffSet);
 			// Any font other than the grid font is disposed after drawing. A handler must
 			// therefore supply a new Font each time, not a cached one. Brushes are never disposed
 			// here.

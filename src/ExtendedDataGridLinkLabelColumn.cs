@@ -86,9 +86,9 @@ namespace Lanreria.ExtendedDataGrid
 			// An empty LinkLabelText shows the column value, a null one as empty text. Any other
 			// text is shown the same on every row.
 			if(LinkLabelText== string.Empty)
-				g.DrawString(Convert.ToString(GetColumnValueAtRow(source, rowNum)), fnt, fore, (float)bounds.X, (float)(bounds.Y +OffSet));
+				g.DrawString(Convert.ToString(GetColumnValueAtRow(source, rowNum)), fnt, fore, bounds.X, bounds.Y +OffSet);
 			else
-				g.DrawString(LinkLabelText, fnt, fore, (float)bounds.X, (float)(bounds.Y +OffSet));
+				g.DrawString(LinkLabelText, fnt, fore, bounds.X, bounds.Y +OffSet);
 			fnt.Dispose();
 			fore.Dispose();
 		}
